@@ -658,7 +658,7 @@ namespace ValheimRogue
             }
         }
 
-        static ItemDrop.ItemData MakeItem(string prefabName, int count)
+        internal static ItemDrop.ItemData MakeItem(string prefabName, int count)
         {
             if (ObjectDB.instance == null) return null;
             UnityEngine.GameObject prefab = ObjectDB.instance.GetItemPrefab(prefabName);
