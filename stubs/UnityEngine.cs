@@ -19,7 +19,7 @@ namespace UnityEngine
             copy.transform.position = position;
             copy.transform.rotation = rotation;
             foreach (Component c in source.m_components)
-                copy.Attach(c.CopyFor(copy));
+                copy.Attach(c.Copy());
             return (T)(Object)copy;
         }
 
@@ -114,12 +114,10 @@ namespace UnityEngine
             get { return gameObject.transform; }
         }
 
-        // поля копируются как есть, владелец - новый объект
-        internal Component CopyFor(GameObject owner)
+        // поля копируются как есть; владельца ставит Attach
+        internal Component Copy()
         {
-            Component c = (Component)MemberwiseClone();
-            c.gameObject = owner;
-            return c;
+            return (Component)MemberwiseClone();
         }
     }
 
