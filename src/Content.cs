@@ -112,12 +112,11 @@ namespace ValheimRogue
             return new QuestDef { Kind = "kill", Target = target, Count = count, Text = text, Rare = true };
         }
 
-        // ключ задачи: Kind + Target + Text
+        // ключ задачи: Kind + Target + Text + Count
         public static string KeyOf(QuestDef d)
         {
-            // Count is not part of the key, so two quests that differ only in Count share a key.
-            // FindQuest then returns the first one.
-            return d.Kind + "|" + d.Target + "|" + d.Text;
+            // Count is part of the key, so quests that differ only in Count keep their own keys.
+            return d.Kind + "|" + d.Target + "|" + d.Text + "|" + d.Count;
         }
 
         /// <summary>

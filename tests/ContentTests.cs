@@ -28,8 +28,10 @@ namespace ValheimRogue.Tests
             QuestDef rare = BiomeData.RarePool(7)[1];
             Assert.Same(normal, BiomeData.FindQuest(BiomeData.KeyOf(normal)));
             Assert.Same(rare, BiomeData.FindQuest(BiomeData.KeyOf(rare)));
+            foreach (QuestDef far in BiomeData.QuestPool(7))
+                Assert.Same(far, BiomeData.FindQuest(BiomeData.KeyOf(far)));
             Assert.True(rare.Rare);
-            Assert.Null(BiomeData.FindQuest("kill|Nobody|Убейте {0}"));
+            Assert.Null(BiomeData.FindQuest("kill|Nobody|Убейте {0}|3"));
         }
 
         [Fact]
