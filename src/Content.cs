@@ -556,8 +556,8 @@ namespace ValheimRogue
             public int Tries;
         }
 
-        static readonly System.Collections.Generic.List<PendingChest> _pending
-            = new System.Collections.Generic.List<PendingChest>();
+        static readonly List<PendingChest> _pending
+            = new List<PendingChest>();
 
         public static void Spawn(string bossPrefab, UnityEngine.Vector3 position, Player player)
         {
@@ -773,10 +773,10 @@ namespace ValheimRogue
             return total;
         }
 
-        public static System.Collections.Generic.List<BuffDef> RollChoices(int count)
+        public static List<BuffDef> RollChoices(int count)
         {
-            System.Collections.Generic.List<BuffDef> pool = new System.Collections.Generic.List<BuffDef>(Pool);
-            System.Collections.Generic.List<BuffDef> result = new System.Collections.Generic.List<BuffDef>();
+            List<BuffDef> pool = new List<BuffDef>(Pool);
+            List<BuffDef> result = new List<BuffDef>();
             // Picks are drawn without replacement, so there are no duplicates. A count above
             // Pool.Length returns the whole pool in random order, and a count of zero or less
             // returns an empty list.
@@ -926,6 +926,6 @@ namespace ValheimRogue
     {
         public string Title;
         public string Message;
-        public System.Collections.Generic.List<ChoiceOption> Options = new System.Collections.Generic.List<ChoiceOption>();
+        public List<ChoiceOption> Options = new List<ChoiceOption>();
     }
 }
