@@ -691,7 +691,7 @@ namespace ValheimRogue
         static UnityEngine.Vector3 GroundPoint(UnityEngine.Vector3 pos)
         {
             UnityEngine.RaycastHit hit;
-            int mask = UnityEngine.LayerMask.GetMask(new[] { "Default", "static_solid", "terrain" });
+            int mask = UnityEngine.LayerMask.GetMask("Default", "static_solid", "terrain");
             // The ray starts 5 m above the death point and reaches 55 m below it. The chest sits
             // 0.1 m above the hit point; if nothing is hit, the raw position is used.
             if (UnityEngine.Physics.Raycast(pos + UnityEngine.Vector3.up * 5f, UnityEngine.Vector3.down, out hit, 60f, mask))
