@@ -6,7 +6,7 @@ using HarmonyLib;
 namespace ValheimRogue
 {
     /// <summary>
-    /// Награда биома (RU): prefab - имя предмета ObjectDB, label - название на кнопке.
+    /// Награда биома: prefab - имя предмета ObjectDB, label - название на кнопке.
     /// </summary>
     public class ItemReward
     {

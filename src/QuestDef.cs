@@ -1,7 +1,7 @@
 namespace ValheimRogue
 {
     /// <summary>
-    /// Задание биома (RU): kind - kill, kill_any или collect; target - префабы через '|'.
+    /// Задание биома: kind - kill, kill_any или collect; target - префабы через '|'.
     /// </summary>
     public class QuestDef
     {
